@@ -1,0 +1,31 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Data;
+
+namespace UI.Converters
+{
+    public class BoolOrConverter : IMultiValueConverter
+    {
+        public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
+        {
+            // Any non-bool value throws on the cast, including UnsetValue before a binding
+            // resolves; an empty array gives false.
+            var match = Array.Exists(values, v => (bool)(v));
+
+            // When bound to Visibility the result is Collapsed rather than Hidden, so the element
+            // takes no space.
+            if (targetType == typeof(Visibility))
+            {
+                return match ? Visibility.Visible : Visibility.Collapsed;
+            }
+
+            return match;
+        }
+
+        public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
