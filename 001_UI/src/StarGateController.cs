@@ -4,7 +4,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using UI.Interfaces;
-using Monitor = SysCommon.Native.Monitor;
 
 namespace UI
 {

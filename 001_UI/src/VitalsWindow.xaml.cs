@@ -12,6 +12,7 @@ namespace UI
         {
             ProjectName = theme.ProjectName;
             InitializeComponent();
+            Browser.Url = new System.Uri("file:///" + System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName) + "/Resources/Vitals/vitals.html");
             Closing += VitalsWindow_Closing;
             DpiChanged += VitalsWindow_DpiChanged;
         }

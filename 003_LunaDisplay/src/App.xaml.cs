@@ -9,7 +9,6 @@ namespace LunaDisplay
     using UI.Logic;
     using UI.Themes;
     using Liquid;
-    using LiquidBridge.Server;
 
     public partial class App : LiquidApp
     {

@@ -57,12 +57,12 @@ namespace UI.Logic {
         }
 
         public void MoveLunaLeft() {
-            this.Arrangement = LunaArrangement.LunaLeft;
+            this.Arrangement = LunaArrangement.Left;
             this.ArrangementChanged?.Invoke(this, this.Arrangement);
         }
 
         public void MoveLunaRight() {
-            this.Arrangement = LunaArrangement.LunaRight;
+            this.Arrangement = LunaArrangement.Right;
             this.ArrangementChanged?.Invoke(this, this.Arrangement);
         }
     }

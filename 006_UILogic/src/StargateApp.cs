@@ -11,7 +11,7 @@ using System.Windows.Media;
 using UI;
 using UI.Boarding;
 using UI.Boarding.DepsInstallation;
-using UI.Controls.AppMenu;
+using static UI.Controls.AppMenu;
 using UI.Interfaces;
 using UI.Luna;
 using UI.ReportGenerator;
@@ -209,12 +209,12 @@ namespace UI.Logic {
                     List<Monitor> otherMonitors = monitors.Where((_, idx) => idx != initialState.MonitorIdx).ToList();
 
                     this.StargateCtrl = new StarGateController(
-                        State: this.State,
-                        sgCalcs: GetStargateCalculator(initialState.ClientInfo.DisplaySize),
+                        state: this.State,
+                        stargateCalcs: GetStargateCalculator(initialState.ClientInfo.DisplaySize),
                         settings: Settings,
                         theme: Theme,
-                        monitor: selectedMonitor,
-                        otherMonitors: otherMonitors
+                        selectedMonitor: selectedMonitor,
+                        restOfMonitors: otherMonitors
                     );
 
                     this.StargateCtrl.StarGateWindow.WantsInteraction += User_WantsInteraction;
@@ -223,7 +223,7 @@ namespace UI.Logic {
                     // the window must be created first.
                     this.State.Init(
                         initialSelection: initialState.Selection.ToWPFUnits(
-                            referenceWindow: this.StargateCtrl.StarGateWindow
+                            refWindow: this.StargateCtrl.StarGateWindow
                         )
                     );
                 } else {
@@ -305,44 +305,44 @@ namespace UI.Logic {
         /// </summary>
         public async void User_WantsInteraction(object sender, DesiredInteraction e) {
             switch(e) {
-                case DesiredInteraction.SHOW_ABOUT: {
+                case DesiredInteraction.ShowAbout: {
                     ShowAboutWindow();
                     break;
                 }
-                case DesiredInteraction.SHOW_PREFS: {
+                case DesiredInteraction.ShowPreferences: {
                     ShowPrefsWindow();
                     break;
                 }
-                case DesiredInteraction.CHECK_FOR_UPDATES: {
+                case DesiredInteraction.ShowSoftwareUpdate: {
                     await CheckForUpdates();
                     break;
                 }
-                case DesiredInteraction.CONNECT_MANUALLY: {
+                case DesiredInteraction.ShowManualWiFiConnect: {
                     // Valid only while boarding; BoardingCtrl is null once a session has started.
                     BoardingCtrl.MoveToManualWiFi(this, EventArgs.Empty);
                     break;
                 }
-                case DesiredInteraction.SHOW_VITALS: {
+                case DesiredInteraction.ShowVitals: {
                     ShowVitalsWindow();
                     break;
                 }
-                case DesiredInteraction.REVEAL_LOG_FILES: {
+                case DesiredInteraction.ShowLogFiles: {
                     RevealLogFiles();
                     break;
                 }
-                case DesiredInteraction.CHECK_FOR_MISSING_DEPS: {
+                case DesiredInteraction.ShowMissingFramework: {
                     await CheckForMissingDeps();
                     break;
                 }
-                case DesiredInteraction.RETINA_TEST: {
+                case DesiredInteraction.ShowRetinaTest: {
                     ShowRetinaTestWindow();
                     break;
                 }
-                case DesiredInteraction.PERFORMANCE_REPORT: {
+                case DesiredInteraction.ShowSystemReport: {
                     ShowPerfReportWindow();
                     break;
                 }
-                case DesiredInteraction.SHOW_FEEDBACK_FORM: {
+                case DesiredInteraction.ShowFeedback: {
                     ShowFeedbackWindow();
                     break;
                 }

@@ -47,6 +47,31 @@ namespace Liquid
         private TimeSpan RecvWaitTime { get; }
         private Task RecvTask { get; }
 
+        /// <summary>
+        /// Keeps the runtime, subscribes to its changes and starts the task that receives them
+        /// until Dispose cancels it.
+        /// </summary>
+        internal unsafe GlobalState(LiquidFFI.liquid_runtime* backend)
+        {
+            _backend = backend;
+            LiquidFFI.liquid_runtime_subscriber* subscriber;
+            if (LiquidFFI.Methods.liquid_runtime_subscriber_new(_backend, &subscriber) != 0)
+            {
+                throw new Exception("failed to subscribe to global state");
+            }
+            _subscriber = subscriber;
+            RecvWaitTime = TimeSpan.FromMilliseconds(200);
+            RecvTimeoutMs = (ulong)RecvWaitTime.TotalMilliseconds;
+            RecvCancellationSwitch = new CancellationTokenSource();
+            CancellationToken cancellation = RecvCancellationSwitch.Token;
+            RecvTask = Task.Factory.StartNew(() => {
+                while (!cancellation.IsCancellationRequested)
+                {
+                    Recv();
+                }
+            }, TaskCreationOptions.LongRunning);
+        }
+
         private static bool CheckLunaDebugEnable()
         {
             return LiquidFFI.Methods.liquid_luna_debug_enabled() != 0;
@@ -172,7 +197,7 @@ namespace Liquid
             }
         }
 
-        bool ILuna.AllowDebugActions { get; }
+        bool ILuna.AllowDebugActions => CheckLunaDebugEnable();
         bool ILuna.IsPlugged => GetBoolProp(LunaIsPluggedKey);
         /// <summary>
         /// Forwards to LunaDevicePlugged, so ILuna subscribers get the same raises as direct ones.

@@ -170,7 +170,13 @@ public class Server : IDisposable {
     // If we wander into another Liquid running state, they're sure to let us know
     private unsafe void KnockMutexServer() {
         using (var knocker = new TcpClient(System.Net.Sockets.AddressFamily.InterNetwork)) {
-            bool successfullyConnected = knocker.ConnectAsync("localhost", MutexServerPort).Wait(MutexKnockTimeout);
+            bool successfullyConnected;
+            try {
+                successfullyConnected = knocker.ConnectAsync("localhost", MutexServerPort).Wait(MutexKnockTimeout);
+            } catch (AggregateException e) when ((e.InnerException as SocketException)?.SocketErrorCode == SocketError.ConnectionRefused) {
+                // Nothing listens on the port: no other instance runs
+                successfullyConnected = false;
+            }
             if (!successfullyConnected) {
                 Logger.InfoMessage("No other LIQUID instance appears to be running, moving forward...");
                 return;

@@ -162,9 +162,16 @@ namespace Liquid {
             }
         }
         public unsafe bool ManualWiFiOptionInHome { 
-            // Always reports true without reading the native store, although the setter still
-            // writes the value there.
-            get => true; 
+            get {
+                var ok = false;
+                var res = new Result(Methods.ui_settings_get_manual_wifi_option_in_home(settings, &ok));
+                if(!res.IsOk) {
+                    Logger.ErrorMessage("Could not get \"manual_wifi_option_in_home\" UI setting!");
+                }
+
+                return ok;
+
+            }
             set {
                 var res = new Result(Methods.ui_settings_set_manual_wifi_option_in_home(settings, (byte)(value ? 1 : 0)));
                 if(!res.IsOk) {
@@ -198,8 +205,8 @@ namespace Liquid {
         public unsafe bool RetinaModeEnabled {
             get {
                 var ok = false;
-                // Read through the bundle ID rather than the manager. It has no setter here and
-                // changes only through ResetToSuggested.
+                // Read through the bundle ID rather than the manager, and written through the
+                // server.
                 var res = new Result(Methods.stargate_settings_get_retina_mode_enabled(BundleID, &ok));
                 if(!res.IsOk) {
                     Logger.ErrorMessage("Could not get \"retina_mode_enabled\" Stargate setting");
@@ -207,6 +214,23 @@ namespace Liquid {
 
                 return ok;
             }
+            set {
+                var setting = new liquid_server_manager_setting { tag = liquid_server_manager_setting_Tag.RetinaMode };
+                setting.retina_mode = value;
+                SetServerSetting(setting, "retina_mode_enabled", nameof(RetinaModeEnabled));
+            }
+        }
+
+        /// <summary>
+        /// Writes one tagged setting through the server, logs a failure as the other setters do and
+        /// raises PropertyChanged either way.
+        /// </summary>
+        unsafe void SetServerSetting(liquid_server_manager_setting setting, string settingName, string propertyName) {
+            var res = new Result(Methods.liquid_server_manager_set_setting(ServerPtrRef, setting));
+            if(!res.IsOk) {
+                Logger.ErrorMessage($"Could not set \"{settingName}\" setting");
+            }
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
         /// <summary>
@@ -232,13 +256,19 @@ namespace Liquid {
         public unsafe bool GPUDiffEnabled {
             get {
                 var ok = false;
-                // Read-only here and keyed by the bundle ID, like the other services settings.
+                // Read keyed by the bundle ID, like the other services settings, and written
+                // through the server.
                 var res = new Result(Methods.services_settings_get_gpu_diff(BundleID, &ok));
                 if(!res.IsOk) {
                     Logger.ErrorMessage("Could not get \"gpu_diff\" Services setting");
                 }
 
                 return ok;
+            }
+            set {
+                var setting = new liquid_server_manager_setting { tag = liquid_server_manager_setting_Tag.GpuDiff };
+                setting.gpu_diff = value;
+                SetServerSetting(setting, "gpu_diff", nameof(GPUDiffEnabled));
             }
         }
 
@@ -257,6 +287,15 @@ namespace Liquid {
                 }
 
                 return ok;
+            }
+            set {
+                // A null value has nothing to write: it only means the input is unavailable.
+                if (value == null) {
+                    return;
+                }
+                var setting = new liquid_server_manager_setting { tag = liquid_server_manager_setting_Tag.HidInput };
+                setting.hid_input = value.Value;
+                SetServerSetting(setting, "pen_input_backend", nameof(HIDEnabled));
             }
         }
         #endregion

@@ -22,7 +22,7 @@ namespace Liquid
             // when the result is ok.
             var rust_rect = new liquid_rect_t();
             var result = new Result(liquid_selection_get_fullscreen_rect(
-                ToLiquid(this.ClientSize), ToLiquid(monitorSize), &rust_rect));
+                Converters.ToLiquid(this.ClientSize), Converters.ToLiquid(monitorSize), &rust_rect));
             if (!result.IsOk)
             {
                 Logger.ErrorMessage("Could not get a fullscreen rect from liquid, " +
@@ -33,7 +33,7 @@ namespace Liquid
             }
             else
             {
-                return ToUI(rust_rect);
+                return Converters.ToUI(rust_rect);
             }
         }
 
@@ -43,7 +43,7 @@ namespace Liquid
             // Same contract as the fullscreen case, with monitor scale and zoom passed through
             // unchanged.
             var result = new Result(liquid_selection_get_zoomed_client_rect(
-                ToLiquid(this.ClientSize), ToLiquid(monitorSize), ToLiquid(monitorScale), zoom, &rust_rect));
+                Converters.ToLiquid(this.ClientSize), Converters.ToLiquid(monitorSize), Converters.ToLiquid(monitorScale), zoom, &rust_rect));
             if (!result.IsOk)
             {
                 Logger.ErrorMessage("Could not get a zoomed rect from liquid, " +
@@ -53,7 +53,7 @@ namespace Liquid
             }
             else
             {
-                return ToUI(rust_rect);
+                return Converters.ToUI(rust_rect);
             }
         }
     }
