@@ -32,6 +32,15 @@ namespace LiquidApp.Tests
         }
 
         [Fact]
+        public void ServerStartsWhenBoardingReachesDiscovery()
+        {
+            using Server server = Engine.NewServer();
+
+            server.Start();
+            Assert.True(server.IsRunning);
+        }
+
+        [Fact]
         public void RetinaPerformanceTestMeasuresFramesPerSecond()
         {
             int? fps = RetinaProfiler.FPSPerformance();

@@ -104,6 +104,8 @@ public class Server : IDisposable {
 
     /// Kill any connections with LIQUID's Mutex server
     public void Dispose() {
+        // No more polling of the server that is freed below
+        RecvTimer?.Dispose();
         // Closing a Mutex socket notifies the Mutex server of our death/pass our duty to any remaining LIQUID instances
         MutexSocket?.Close();
 
