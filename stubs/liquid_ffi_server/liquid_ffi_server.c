@@ -2,7 +2,7 @@
  * Stand-in for the native streaming engine, which cannot be had here: a plain C99 library that
  * exports the subset of the P/Invoke surface the C# client calls (see
  * 002_Liquid/src/LiquidFFI/Methods.cs) and does the plain local work each entry point implies.
- * It is not the real engine: no client device ever connects, nothing is captured or streamed.
+ * It is not the real engine: nothing is captured or streamed.
  *
  * What it does:
  *   - a file logger under <local app data>/<organization>/<application>/<application>.log;
@@ -11,7 +11,23 @@
  *   - a TCP "mutex server" on 127.0.0.1:44558 telling a second app instance to wake the first;
  *   - UI, services and Stargate settings per bundle id, persisted in settings.ini;
  *   - selection rect maths, monitors from /sys/class/drm, the first connected network interface,
- *     a software fill-rate test and a plain text performance report.
+ *     a software fill-rate test and a plain text performance report;
+ *   - once liquid_server_manager_start has run, client devices on a loopback TCP port
+ *     ($LIQUID_DEVICE_PORT, default 44559), one at a time and none while connectivity is off.
+ *     stubs/liquid_device/device.py plays such a device.
+ *
+ * Device protocol: text lines ending in '\n', device first.
+ *   device: hello <protocol> <name>   first line; <protocol> must be DEVICE_PROTOCOL
+ *   engine: incompatible <protocol>   another protocol: IncompatibleNetProtocol, then closed
+ *   engine: pairing                   unknown device: PairRequest, waiting for approve_pairing
+ *   engine: refused                   the pairing was refused, then closed
+ *   engine: welcome                   known or just paired: ServicesStarted, the session begins
+ *   device: display <w> <h> <scale>   its size in pixels and its scale: VideoStarted
+ *   engine: ping <n>, device: pong <n>   once a second; each second gives a QualityUpdate
+ *   engine: bye | drop                disconnected, or told to drop (crash test), then closed
+ *   engine: error <text>              a line that was not understood
+ * A device that leaves during its session, or is made to leave, gives ClientDisconnected. Paired
+ * devices stay known for the life of the process, until the network secret is reset.
  *
  * Every message in a liquid_result_t and every returned string is malloc'd and released by the
  * caller through liquid_string_free.
@@ -28,6 +44,7 @@
 #include <math.h>
 #include <net/if.h>
 #include <netinet/in.h>
+#include <netinet/tcp.h>
 #include <poll.h>
 #include <pthread.h>
 #include <pwd.h>
@@ -56,8 +73,13 @@ enum {
     RES_PANIC = 3008, RES_NETWORKS_ERROR = 3009
 };
 enum { RT_SUCCESS = 0, RT_INVALID_ARGUMENT = 1, RT_INVALID_KEYPATH = 6, RT_TYPE_MISMATCH = 7 };
-enum { TY_BOOL = 1, TY_F32 = 2, TY_U32 = 6, TY_STRING = 8 };
-enum { EV_QR_CODE_GENERATED = 0, EV_SERVICES_STOPPED = 6, EV_QUALITY_UPDATE = 8 };
+enum { TY_BOOL = 1, TY_F32 = 2, TY_U32 = 6 };
+enum {
+    EV_QR_CODE_GENERATED = 0, EV_PAIR_REQUEST = 2, EV_INCOMPATIBLE_NET_PROTOCOL = 3,
+    EV_CLIENT_DISCONNECTED = 4, EV_SERVICES_STARTED = 5, EV_SERVICES_STOPPED = 6,
+    EV_VIDEO_STARTED = 7, EV_QUALITY_UPDATE = 8
+};
+enum { CONNECTION_NET4 = 1 };
 enum { LVL_OFF = 0, LVL_ERROR, LVL_WARN, LVL_INFO, LVL_DEBUG, LVL_TRACE };
 
 typedef struct { int32_t code; char *msg; } liquid_result_t;
@@ -71,6 +93,12 @@ typedef struct {
     int32_t upper_left_x, upper_left_y, lower_right_x, lower_right_y;
 } liquid_monitor_t;
 typedef struct { liquid_monitor_t *data; size_t len; } liquid_monitors_t;
+typedef struct { liquid_size_t size; float scale; } liquid_client_info_t;
+typedef struct {
+    liquid_client_info_t client_info;
+    size_t monitor_idx;
+    liquid_rect_t selection;
+} liquid_initial_state_t;
 typedef struct { char *description; char *use_case; int32_t operation; } liquid_dependency_t;
 typedef struct { liquid_dependency_t *data; size_t len; } liquid_dependencies_t;
 typedef struct { int32_t tag; union { char *custom; } u; } LiquidRuntimeType;
@@ -301,7 +329,7 @@ void liquid_appinfo_free(liquid_appinfo_t *ai)
 typedef struct entry {
     char *key;
     int32_t type;
-    union { bool b; float f; uint32_t u; char *s; } v;
+    union { bool b; float f; uint32_t u; } v;
     struct entry *next;                     /* kept sorted by key */
 } entry;
 
@@ -324,12 +352,12 @@ static entry *store_find(const char *key)
     return NULL;
 }
 
-/* Writes a value (val points to bool, float, uint32_t or const char *) and notifies every live
+/* Writes a value (val points to bool, float or uint32_t) and notifies every live
  * subscriber. A key keeps the type of its first write. */
 static liquid_runtime_result store_set(const liquid_runtime *rt, const char *key, int32_t type,
                                        const void *val)
 {
-    if (!rt || !key || (type == TY_STRING && !*(const char *const *)val)) return RT_INVALID_ARGUMENT;
+    if (!rt || !key) return RT_INVALID_ARGUMENT;
     if (!key[0]) return RT_INVALID_KEYPATH;
     liquid_runtime_result res = RT_SUCCESS;
     pthread_mutex_lock(&g_store_mu);
@@ -353,8 +381,7 @@ static liquid_runtime_result store_set(const liquid_runtime *rt, const char *key
         switch (type) {
         case TY_BOOL: e->v.b = *(const bool *)val; break;
         case TY_F32: e->v.f = *(const float *)val; break;
-        case TY_U32: e->v.u = *(const uint32_t *)val; break;
-        default: free(e->v.s); e->v.s = xstrdup(*(const char *const *)val); break;
+        default: e->v.u = *(const uint32_t *)val; break;
         }
         for (liquid_runtime_subscriber *s = g_subs; s; s = s->next) {
             notice *n = calloc(1, sizeof *n);
@@ -385,8 +412,7 @@ static liquid_runtime_result store_get(const liquid_runtime *rt, const char *key
         switch (type) {
         case TY_BOOL: *(bool *)out = e ? e->v.b : false; break;
         case TY_F32: *(float *)out = e ? e->v.f : 0.0f; break;
-        case TY_U32: *(uint32_t *)out = e ? e->v.u : 0u; break;
-        default: *(char **)out = xstrdup(e ? e->v.s : ""); break;
+        default: *(uint32_t *)out = e ? e->v.u : 0u; break;
         }
     }
     pthread_mutex_unlock(&g_store_mu);
@@ -403,12 +429,6 @@ liquid_runtime_result liquid_runtime_set_f32(liquid_runtime *rt, const char *k, 
 { return store_set(rt, k, TY_F32, &val); }
 liquid_runtime_result liquid_runtime_get_u32(liquid_runtime *rt, const char *k, uint32_t *out)
 { return store_get(rt, k, TY_U32, out); }
-liquid_runtime_result liquid_runtime_set_u32(liquid_runtime *rt, const char *k, uint32_t val)
-{ return store_set(rt, k, TY_U32, &val); }
-liquid_runtime_result liquid_runtime_get_str(liquid_runtime *rt, const char *k, char **out)
-{ return store_get(rt, k, TY_STRING, out); }
-liquid_runtime_result liquid_runtime_set_str(liquid_runtime *rt, const char *k, const char *val)
-{ return store_set(rt, k, TY_STRING, &val); }
 
 /* Handle used by the stand-in itself when it writes into the store. */
 static const liquid_runtime g_internal_rt;
@@ -892,8 +912,7 @@ static liquid_result_t write_report(const char *bundle_id, const char *version, 
         switch (e->type) {
         case TY_BOOL: fprintf(f, "  %s (bool) = %s\n", e->key, e->v.b ? "true" : "false"); break;
         case TY_F32: fprintf(f, "  %s (f32) = %g\n", e->key, (double)e->v.f); break;
-        case TY_U32: fprintf(f, "  %s (u32) = %u\n", e->key, (unsigned)e->v.u); break;
-        default: fprintf(f, "  %s (str) = %s\n", e->key, e->v.s); break;
+        default: fprintf(f, "  %s (u32) = %u\n", e->key, (unsigned)e->v.u); break;
         }
     }
     pthread_mutex_unlock(&g_store_mu);
@@ -920,11 +939,24 @@ liquid_result_t liquid_panic_test(void)
     return fail(RES_PANIC, "panic test: deliberate panic");
 }
 
+/* High resolution input needs the input device node; it is missing while that cannot be opened
+ * for writing. */
 liquid_result_t liquid_get_missing_deps(liquid_dependencies_t *deps)
 {
     if (!deps) return fail(RES_INVALID_ARGUMENT, "dependencies: null argument");
-    deps->data = NULL;                  /* no dependency can be detected here */
+    deps->data = NULL;
     deps->len = 0;
+    int fd = open("/dev/uinput", O_WRONLY | O_CLOEXEC);
+    if (fd >= 0) {
+        close(fd);
+        return ok();
+    }
+    deps->data = calloc(1, sizeof *deps->data);
+    if (!deps->data) return fail(RES_UNEXPECTED, "dependencies: out of memory");
+    deps->data[0].description = xstrdup("High resolution input");
+    deps->data[0].use_case = xstrdup("pen and touch input through /dev/uinput");
+    deps->data[0].operation = 0;        /* install */
+    deps->len = 1;
     return ok();
 }
 
@@ -947,13 +979,43 @@ typedef struct server_event {
 struct liquid_server_manager {
     char *bundle_id, *version, *build;
     pthread_mutex_t mu;
-    bool running, connectivity, client_connected;   /* no client ever connects here */
+    bool running, connectivity, closing;
     size_t display;
     liquid_rect_t selection;
     server_event *ev_head, *ev_tail;
     int listen_fd, wake[2];
     pthread_t thread;
+    /* The client device, guarded by mu; device_fd is closed by the device thread alone. */
+    int device_listen_fd, device_wake[2], device_fd, device_state;
+    pthread_t device_thread;
+    char *device_name, line[256];
+    size_t line_len;
+    unsigned ping_seq;
+    bool ping_answered;
+    double ping_sent_at, period_start, tick_at, rtt, last_rtt, throughput;
+    uint64_t bytes;
 };
+
+#define CHECK_SERVER(s) do { if (!(s)) return fail(RES_INVALID_ARGUMENT, "server: null handle"); } while (0)
+#define LOCKED(s, stmt) do { pthread_mutex_lock(&(s)->mu); stmt; pthread_mutex_unlock(&(s)->mu); } while (0)
+
+/* A TCP socket listening on 127.0.0.1:port, or -1 with errno set. */
+static int listen_loopback(int port)
+{
+    struct sockaddr_in addr;
+    memset(&addr, 0, sizeof addr);
+    addr.sin_family = AF_INET;
+    addr.sin_port = htons((uint16_t)port);
+    addr.sin_addr.s_addr = htonl(INADDR_LOOPBACK);
+    int one = 1, fd = socket(AF_INET, SOCK_STREAM | SOCK_CLOEXEC, 0);
+    if (fd < 0) return -1;
+    setsockopt(fd, SOL_SOCKET, SO_REUSEADDR, &one, sizeof one);
+    if (bind(fd, (struct sockaddr *)&addr, sizeof addr) == 0 && listen(fd, 16) == 0) return fd;
+    int err = errno;
+    close(fd);
+    errno = err;
+    return -1;
+}
 
 static int send_all(int fd, const char *buf, size_t n)
 {
@@ -1021,9 +1083,276 @@ static void server_push_event(liquid_server_manager_t *s, int32_t type, void *pa
 
 void liquid_server_manager_event_free(liquid_server_manager_event_t *ev);
 
-/* Closes the listener and every socket, joins the accept thread and frees the server. */
+/* ---- Client devices (protocol at the top of this file) ------------------------------------ */
+
+#define DEVICE_PORT 44559
+#define DEVICE_PROTOCOL 1
+enum { DEV_NONE, DEV_HELLO, DEV_PAIRING, DEV_SESSION, DEV_ENDED };
+
+typedef struct known_device { char *name; struct known_device *next; } known_device;
+static pthread_mutex_t g_known_mu = PTHREAD_MUTEX_INITIALIZER;
+static known_device *g_known;
+
+static bool device_known(const char *name)
+{
+    bool found = false;
+    pthread_mutex_lock(&g_known_mu);
+    for (known_device *k = g_known; k && !found; k = k->next) found = !strcmp(k->name, name);
+    pthread_mutex_unlock(&g_known_mu);
+    return found;
+}
+
+static void device_remember(const char *name)
+{
+    known_device *k = calloc(1, sizeof *k);
+    if (!k || !(k->name = xstrdup(name))) { free(k); return; }
+    pthread_mutex_lock(&g_known_mu);
+    k->next = g_known;
+    g_known = k;
+    pthread_mutex_unlock(&g_known_mu);
+}
+
+static void devices_forget(void)
+{
+    pthread_mutex_lock(&g_known_mu);
+    while (g_known) {
+        known_device *k = g_known;
+        g_known = k->next;
+        free(k->name);
+        free(k);
+    }
+    pthread_mutex_unlock(&g_known_mu);
+}
+
+/* The functions below up to device_loop are called with s->mu held. */
+
+/* Makes the device thread look at the state again. */
+static void device_wake(liquid_server_manager_t *s)
+{
+    ssize_t w;
+    do w = write(s->device_wake[1], "x", 1); while (w < 0 && errno == EINTR);
+}
+
+static void device_send(liquid_server_manager_t *s, const char *fmt, ...)
+{
+    char buf[256];
+    va_list ap;
+    va_start(ap, fmt);
+    int n = vsnprintf(buf, sizeof buf - 1, fmt, ap);
+    va_end(ap);
+    if (n < 0) return;
+    if (n > (int)sizeof buf - 2) n = (int)sizeof buf - 2;
+    buf[n++] = '\n';
+    if (send_all(s->device_fd, buf, (size_t)n) == 0) s->bytes += (uint64_t)n;
+}
+
+/* Tells the device msg, if any, and ends the connection: the device thread closes the socket
+ * once the device has closed its end, or two seconds later. */
+static void device_end(liquid_server_manager_t *s, const char *msg)
+{
+    if (s->device_state == DEV_NONE || s->device_state == DEV_ENDED) return;
+    if (msg) device_send(s, "%s", msg);
+    shutdown(s->device_fd, SHUT_WR);
+    if (s->device_state == DEV_SESSION) server_push_event(s, EV_CLIENT_DISCONNECTED, NULL);
+    s->device_state = DEV_ENDED;
+    s->tick_at = mono_seconds() + 2.0;
+    device_wake(s);
+}
+
+static void device_close(liquid_server_manager_t *s)
+{
+    close(s->device_fd);
+    s->device_fd = -1;
+    s->device_state = DEV_NONE;
+}
+
+/* Sends the next ping and starts the next one-second period. */
+static void device_ping(liquid_server_manager_t *s, double now)
+{
+    s->ping_answered = false;
+    s->ping_sent_at = s->period_start = now;
+    s->tick_at = now + 1.0;
+    s->bytes = 0;
+    device_send(s, "ping %u", ++s->ping_seq);
+}
+
+static void device_session_start(liquid_server_manager_t *s)
+{
+    s->device_state = DEV_SESSION;
+    s->rtt = s->last_rtt = s->throughput = 0.0;
+    server_push_event(s, EV_SERVICES_STARTED, xstrdup(s->device_name));
+    device_send(s, "welcome");
+    device_ping(s, mono_seconds());
+    device_wake(s);
+}
+
+/* The end of a second of the session: its network quality (rtt in ms, throughput in bytes per
+ * second both ways), then the next ping. */
+static void device_tick(liquid_server_manager_t *s, double now)
+{
+    liquid_network_quality_t *q = calloc(1, sizeof *q);
+    double last_throughput = (double)s->bytes / (now - s->period_start);
+    s->throughput = s->throughput > 0 ? 0.8 * s->throughput + 0.2 * last_throughput : last_throughput;
+    if (q) {
+        q->rtt = s->rtt;
+        q->last_rtt = q->signal_rtt = s->last_rtt;
+        q->throughput = s->throughput;
+        q->last_throughput = last_throughput;
+        q->connection_type = CONNECTION_NET4;
+        server_push_event(s, EV_QUALITY_UPDATE, q);
+    }
+    device_ping(s, now);
+}
+
+/* The client's size and scale, the current display and the fullscreen selection on it. */
+static void device_display(liquid_server_manager_t *s, float w, float h, float scale)
+{
+    liquid_monitors_t mons = monitors_read();
+    size_t idx = s->display < mons.len ? s->display : 0;
+    const liquid_monitor_t *m = &mons.data[idx];
+    liquid_size_t client = { w, h };
+    liquid_size_t monitor = { (float)(m->lower_right_x - m->upper_left_x),
+                              (float)(m->lower_right_y - m->upper_left_y) };
+    free(mons.data);
+    liquid_initial_state_t *st = calloc(1, sizeof *st);
+    liquid_result_t r = !(scale > 0) ? fail(RES_INVALID_ARGUMENT, "display: the scale must be positive")
+                      : !st ? fail(RES_UNEXPECTED, "display: out of memory")
+                      : liquid_selection_get_fullscreen_rect(client, monitor, &st->selection);
+    if (r.code != RES_SUCCESS) {
+        device_send(s, "error %s", r.msg);
+        free(r.msg);
+        free(st);
+        return;
+    }
+    st->client_info.size = client;
+    st->client_info.scale = scale;
+    st->monitor_idx = idx;
+    s->selection = st->selection;
+    server_push_event(s, EV_VIDEO_STARTED, st);
+}
+
+static void device_line(liquid_server_manager_t *s, const char *line)
+{
+    int protocol, n = 0;
+    unsigned seq;
+    float w, h, scale;
+    if (s->device_state == DEV_HELLO) {
+        if (sscanf(line, "hello %d %n", &protocol, &n) != 1 || n == 0 || !line[n]) {
+            device_end(s, "error expected: hello <protocol> <name>");
+        } else if (protocol != DEVICE_PROTOCOL) {
+            server_push_event(s, EV_INCOMPATIBLE_NET_PROTOCOL, NULL);
+            device_send(s, "incompatible %d", DEVICE_PROTOCOL);
+            device_end(s, NULL);
+        } else {
+            free(s->device_name);
+            s->device_name = xstrdup(line + n);
+            if (device_known(s->device_name)) {
+                device_session_start(s);
+            } else {
+                s->device_state = DEV_PAIRING;
+                server_push_event(s, EV_PAIR_REQUEST, xstrdup(s->device_name));
+                device_send(s, "pairing");
+            }
+        }
+    } else if (s->device_state == DEV_SESSION) {
+        if (sscanf(line, "pong %u", &seq) == 1) {
+            if (seq == s->ping_seq && !s->ping_answered) {
+                s->ping_answered = true;
+                s->last_rtt = (mono_seconds() - s->ping_sent_at) * 1000.0;
+                s->rtt = s->rtt > 0 ? 0.875 * s->rtt + 0.125 * s->last_rtt : s->last_rtt;
+            }
+        } else if (sscanf(line, "display %f %f %f", &w, &h, &scale) == 3) {
+            device_display(s, w, h, scale);
+        } else {
+            device_send(s, "error unknown line: %.200s", line);
+        }
+    }
+}
+
+/* Takes a new device while connectivity is on and no other device is connected. */
+static void device_accept(liquid_server_manager_t *s)
+{
+    int c = accept(s->device_listen_fd, NULL, NULL), one = 1;
+    if (c < 0) return;
+    setsockopt(c, IPPROTO_TCP, TCP_NODELAY, &one, sizeof one);   /* pings measure the network */
+    pthread_mutex_lock(&s->mu);
+    if (s->connectivity && s->device_fd < 0) {
+        s->device_fd = c;
+        s->device_state = DEV_HELLO;
+        s->line_len = 0;
+        c = -1;
+    }
+    pthread_mutex_unlock(&s->mu);
+    if (c >= 0) close(c);
+}
+
+static void device_read(liquid_server_manager_t *s, int fd)
+{
+    char buf[512];
+    ssize_t r = recv(fd, buf, sizeof buf, 0);
+    if (r < 0 && (errno == EINTR || errno == EAGAIN)) return;
+    pthread_mutex_lock(&s->mu);
+    if (r <= 0) {
+        device_end(s, NULL);
+        device_close(s);
+    } else {
+        s->bytes += (uint64_t)r;
+        for (ssize_t i = 0; i < r && s->device_state != DEV_ENDED; i++) {
+            if (buf[i] == '\n') {
+                s->line[s->line_len] = '\0';
+                if (s->line_len && s->line[s->line_len - 1] == '\r') s->line[s->line_len - 1] = '\0';
+                s->line_len = 0;
+                device_line(s, s->line);
+            } else if (s->line_len < sizeof s->line - 1) {
+                s->line[s->line_len++] = buf[i];
+            }
+        }
+    }
+    pthread_mutex_unlock(&s->mu);
+}
+
+/* Accepts devices, reads their lines and keeps the session's one-second ticks. */
+static void *device_loop(void *arg)
+{
+    liquid_server_manager_t *s = arg;
+    for (;;) {
+        pthread_mutex_lock(&s->mu);
+        double now = mono_seconds();
+        if (s->device_state == DEV_SESSION && now >= s->tick_at) device_tick(s, now);
+        if (s->device_state == DEV_ENDED && now >= s->tick_at) device_close(s);
+        bool closing = s->closing;
+        bool timed = s->device_state == DEV_SESSION || s->device_state == DEV_ENDED;
+        int fd = s->device_fd, timeout = timed ? (int)ceil((s->tick_at - now) * 1000.0) : -1;
+        pthread_mutex_unlock(&s->mu);
+        if (closing) break;
+        struct pollfd p[3] = { { s->device_wake[0], POLLIN, 0 }, { s->device_listen_fd, POLLIN, 0 },
+                               { fd, POLLIN, 0 } };
+        if (poll(p, fd >= 0 ? 3 : 2, timeout) < 0) {
+            if (errno == EINTR) continue;
+            break;
+        }
+        if (p[0].revents) {
+            char drain[64];
+            if (read(s->device_wake[0], drain, sizeof drain) < 0 && errno != EINTR) break;
+        }
+        /* The leaving device first, so that the device after it finds the place free. */
+        if (fd >= 0 && p[2].revents) device_read(s, fd);
+        if (p[1].revents & POLLIN) device_accept(s);
+    }
+    return NULL;
+}
+
+/* Closes the listeners and every socket, joins the threads and frees the server. */
 static void server_destroy(liquid_server_manager_t *s, bool thread_started)
 {
+    if (s->running) {
+        LOCKED(s, s->closing = true; device_wake(s));
+        pthread_join(s->device_thread, NULL);
+    }
+    if (s->device_fd >= 0) close(s->device_fd);
+    if (s->device_listen_fd >= 0) close(s->device_listen_fd);
+    if (s->device_wake[0] >= 0) { close(s->device_wake[0]); close(s->device_wake[1]); }
+    free(s->device_name);
     if (thread_started) {
         ssize_t w;
         do w = write(s->wake[1], "x", 1); while (w < 0 && errno == EINTR);
@@ -1054,33 +1383,21 @@ liquid_result_t liquid_server_manager_new(liquid_server_manager_t **out, liquid_
     s->build = xstrdup(ai->build);
     s->connectivity = true;
     s->wake[0] = s->wake[1] = -1;
+    s->device_listen_fd = s->device_fd = s->device_wake[0] = s->device_wake[1] = -1;
     pthread_mutex_init(&s->mu, NULL);
 
-    struct sockaddr_in addr;
-    memset(&addr, 0, sizeof addr);
-    addr.sin_family = AF_INET;
-    addr.sin_port = htons(MUTEX_PORT);
-    addr.sin_addr.s_addr = htonl(INADDR_LOOPBACK);
-    int one = 1;
-    const char *step = "socket";
-    s->listen_fd = socket(AF_INET, SOCK_STREAM | SOCK_CLOEXEC, 0);
+    const char *step = "listen";
+    s->listen_fd = listen_loopback(MUTEX_PORT);
     if (s->listen_fd >= 0) {
-        setsockopt(s->listen_fd, SOL_SOCKET, SO_REUSEADDR, &one, sizeof one);
-        step = "bind";
-        if (bind(s->listen_fd, (struct sockaddr *)&addr, sizeof addr) == 0) {
-            step = "listen";
-            if (listen(s->listen_fd, 16) == 0) {
-                step = "pipe";
-                if (pipe(s->wake) == 0) {
-                    step = "thread";
-                    if (pthread_create(&s->thread, NULL, mutex_server_loop, s) == 0) {
-                        *out = s;
-                        log_internal(LVL_INFO, "mutex server listening on 127.0.0.1:44558");
-                        return ok();
-                    }
-                    errno = EAGAIN;
-                }
+        step = "pipe";
+        if (pipe(s->wake) == 0) {
+            step = "thread";
+            if (pthread_create(&s->thread, NULL, mutex_server_loop, s) == 0) {
+                *out = s;
+                log_internal(LVL_INFO, "mutex server listening on 127.0.0.1:44558");
+                return ok();
             }
+            errno = EAGAIN;
         }
     }
     liquid_result_t r = fail(RES_UNEXPECTED, "mutex server on 127.0.0.1:%d: %s failed: %s",
@@ -1094,31 +1411,42 @@ void liquid_server_manager_free(liquid_server_manager_t *s)
     if (s) server_destroy(s, true);
 }
 
-#define CHECK_SERVER(s) do { if (!(s)) return fail(RES_INVALID_ARGUMENT, "server: null handle"); } while (0)
-#define LOCKED(s, stmt) do { pthread_mutex_lock(&(s)->mu); stmt; pthread_mutex_unlock(&(s)->mu); } while (0)
-
+/* Starts taking client devices on 127.0.0.1:$LIQUID_DEVICE_PORT (default DEVICE_PORT). */
 liquid_result_t liquid_server_manager_start(liquid_server_manager_t *s, uint8_t full_stack)
 {
     CHECK_SERVER(s);
     (void)full_stack;
-    LOCKED(s, s->running = true);
-    return ok();
-}
-
-liquid_result_t liquid_server_manager_stop(liquid_server_manager_t *s)
-{
-    CHECK_SERVER(s);
-    LOCKED(s, s->running = false);
-    return ok();
+    if (s->running) return ok();
+    const char *setting = getenv("LIQUID_DEVICE_PORT");
+    int port = setting && atoi(setting) > 0 ? atoi(setting) : DEVICE_PORT;
+    s->device_listen_fd = listen_loopback(port);
+    if (s->device_listen_fd >= 0 && pipe(s->device_wake) == 0) {
+        if (pthread_create(&s->device_thread, NULL, device_loop, s) == 0) {
+            char *msg = xprintf("client devices accepted on 127.0.0.1:%d", port);
+            log_internal(LVL_INFO, msg);
+            free(msg);
+            s->running = true;
+            return ok();
+        }
+        close(s->device_wake[0]);
+        close(s->device_wake[1]);
+        s->device_wake[0] = s->device_wake[1] = -1;
+        errno = EAGAIN;
+    }
+    int err = errno;
+    if (s->device_listen_fd >= 0) close(s->device_listen_fd);
+    s->device_listen_fd = -1;
+    return fail(RES_UNEXPECTED, "devices on 127.0.0.1:%d: %s", port, strerror(err));
 }
 
 liquid_result_t liquid_server_manager_set_connectivity_enabled(liquid_server_manager_t *s, uint8_t on)
 {
     CHECK_SERVER(s);
     pthread_mutex_lock(&s->mu);
-    if (s->connectivity && !on && s->client_connected) {
-        s->client_connected = false;
-        server_push_event(s, EV_SERVICES_STOPPED, NULL);
+    if (!on && s->device_state != DEV_NONE && s->device_state != DEV_ENDED) {
+        bool session = s->device_state == DEV_SESSION;
+        device_end(s, "bye");
+        if (session) server_push_event(s, EV_SERVICES_STOPPED, NULL);
     }
     s->connectivity = on != 0;
     pthread_mutex_unlock(&s->mu);
@@ -1128,14 +1456,24 @@ liquid_result_t liquid_server_manager_set_connectivity_enabled(liquid_server_man
 liquid_result_t liquid_server_manager_approve_pairing(liquid_server_manager_t *s, uint8_t approve)
 {
     CHECK_SERVER(s);
-    /* A pairing request only comes from a client, and no client connects here. */
-    return fail(RES_INVALID_SESSION, "no pending pairing request to %s", approve ? "approve" : "refuse");
+    pthread_mutex_lock(&s->mu);
+    bool pending = s->device_state == DEV_PAIRING;
+    if (pending && approve) {
+        device_remember(s->device_name);
+        device_session_start(s);
+    } else if (pending) {
+        device_end(s, "refused");
+    }
+    pthread_mutex_unlock(&s->mu);
+    if (!pending)
+        return fail(RES_INVALID_SESSION, "no pending pairing request to %s", approve ? "approve" : "refuse");
+    return ok();
 }
 
 liquid_result_t liquid_server_manager_disconnect(liquid_server_manager_t *s)
 {
     CHECK_SERVER(s);
-    LOCKED(s, s->client_connected = false);     /* nothing to disconnect: no client connects here */
+    LOCKED(s, device_end(s, "bye"));
     return ok();
 }
 
@@ -1192,11 +1530,19 @@ liquid_result_t liquid_server_manager_qrinfo_get_code(liquid_server_manager_qrin
     return ok();
 }
 
-/* Shrinks the selection to fit the monitor, then moves it inside (monitor-local coordinates). */
-static liquid_rect_t clamp_selection(liquid_rect_t r, float mw, float mh)
+/* Shrinks the selection about its centre to fit the monitor, keeping its aspect ratio, then
+ * moves it inside (monitor-local coordinates). An empty selection becomes the whole monitor. */
+static liquid_rect_t fit_selection(liquid_rect_t r, float mw, float mh)
 {
-    if (!(r.size.width > 0) || r.size.width > mw) r.size.width = mw;
-    if (!(r.size.height > 0) || r.size.height > mh) r.size.height = mh;
+    if (!(r.size.width > 0 && r.size.height > 0)) {
+        liquid_rect_t whole = { { 0.0f, 0.0f }, { mw, mh } };
+        return whole;
+    }
+    float k = fminf(1.0f, fminf(mw / r.size.width, mh / r.size.height));
+    r.origin.x += r.size.width * (1.0f - k) / 2.0f;
+    r.origin.y += r.size.height * (1.0f - k) / 2.0f;
+    r.size.width *= k;
+    r.size.height *= k;
     r.origin.x = fminf(fmaxf(r.origin.x, 0.0f), mw - r.size.width);
     r.origin.y = fminf(fmaxf(r.origin.y, 0.0f), mh - r.size.height);
     return r;
@@ -1215,8 +1561,8 @@ liquid_result_t liquid_server_manager_set_display(liquid_server_manager_t *s, si
     const liquid_monitor_t *m = &mons.data[index];
     float mw = (float)(m->lower_right_x - m->upper_left_x);
     float mh = (float)(m->lower_right_y - m->upper_left_y);
-    liquid_rect_t whole = { { 0.0f, 0.0f }, { mw, mh } };
-    liquid_rect_t sel = clamp_selection(initial ? *initial : whole, mw, mh);
+    liquid_rect_t empty = { { 0.0f, 0.0f }, { 0.0f, 0.0f } };
+    liquid_rect_t sel = fit_selection(initial ? *initial : empty, mw, mh);
     free(mons.data);
     LOCKED(s, s->display = index; s->selection = sel);
     *out = sel;
@@ -1244,22 +1590,11 @@ liquid_result_t liquid_server_manager_send_report(liquid_server_manager_t *s)
     return r;
 }
 
+/* Paired devices hold the network secret: a new one makes every known device pair again. */
 liquid_result_t liquid_server_manager_reset_network_secret(liquid_server_manager_t *s)
 {
-    unsigned char raw[16];
-    char hex[33];
     CHECK_SERVER(s);
-    int fd = open("/dev/urandom", O_RDONLY | O_CLOEXEC);
-    ssize_t got = fd >= 0 ? read(fd, raw, sizeof raw) : -1;
-    if (fd >= 0) close(fd);
-    if (got != (ssize_t)sizeof raw) {
-        unsigned seed = (unsigned)(mono_seconds() * 1e6) ^ (unsigned)getpid();
-        for (size_t i = 0; i < sizeof raw; i++) raw[i] = (unsigned char)rand_r(&seed);
-    }
-    for (size_t i = 0; i < sizeof raw; i++) snprintf(hex + 2 * i, 3, "%02x", raw[i]);
-    const char *v = hex;
-    if (store_set(&g_internal_rt, "network.secret", TY_STRING, &v) != RT_SUCCESS)
-        return fail(RES_UNEXPECTED, "network.secret is not stored as str");
+    devices_forget();
     return ok();
 }
 
@@ -1289,5 +1624,9 @@ liquid_result_t liquid_server_manager_set_setting(liquid_server_manager_t *s,
 liquid_result_t liquid_server_test_client_crash(liquid_server_manager_t *s)
 {
     CHECK_SERVER(s);
-    return fail(RES_INVALID_SESSION, "client crash test: no client is connected");
+    pthread_mutex_lock(&s->mu);
+    bool session = s->device_state == DEV_SESSION;
+    if (session) device_end(s, "drop");
+    pthread_mutex_unlock(&s->mu);
+    return session ? ok() : fail(RES_INVALID_SESSION, "client crash test: no client is connected");
 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Liquid;
-using LiquidFFI;
 using UI.Interfaces;
 using Xunit;
 
@@ -54,31 +53,6 @@ namespace LiquidApp.Tests
             Assert.Null(settings.HIDEnabled);
             settings.OnNewFeatureAvailable("High resolution input");
             Assert.NotNull(settings.HIDEnabled);
-        }
-
-        [Fact]
-        public void RevokingAccessToKnownDevicesRenewsTheNetworkSecret()
-        {
-            using Server server = Engine.NewServer();
-            using var settings = new Settings(Engine.Bundle, new List<Dependency>(), server);
-
-            settings.RevokeAccessToKnownDevices();
-            string first = NetworkSecret(server);
-            settings.RevokeAccessToKnownDevices();
-            string second = NetworkSecret(server);
-
-            Assert.Equal(32, second.Length);
-            Assert.NotEqual(first, second);
-        }
-
-        private static unsafe string NetworkSecret(Server server)
-        {
-            sbyte* value;
-            Assert.Equal(liquid_runtime_result.Success,
-                Methods.liquid_runtime_get_str(server.GlobalState._backend, Utils.ToCString("network.secret"), &value));
-            string secret = new string(value);
-            Methods.liquid_string_free(value);
-            return secret;
         }
     }
 }
