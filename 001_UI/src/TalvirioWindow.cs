@@ -14,6 +14,12 @@ namespace UI
 {
     public class TalvirioWindow : Window
     {
+        /// <summary>
+        /// The template reserves this height above the View, so a window sized for a page adds it
+        /// to the page's height.
+        /// </summary>
+        public const double TitleBarHeight = 32;
+
         public AppMenu AppMenu { get; private set; }
         public Frame View { get; private set; }
 

@@ -1,4 +1,7 @@
+using System;
 using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
 using System.Windows;
 using System.Windows.Input;
 using UI.Interfaces;
@@ -12,7 +15,10 @@ namespace UI
         {
             ProjectName = theme.ProjectName;
             InitializeComponent();
-            Browser.Url = new System.Uri("file:///" + System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName) + "/Resources/Vitals/vitals.html");
+            // The folder comes from the process's main module, not the working directory, so the
+            // page is found however the app is launched.
+            string exePath = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
+            Browser.Url = new Uri("file:///" + exePath + "/Resources/Vitals/vitals.html");
             Closing += VitalsWindow_Closing;
             DpiChanged += VitalsWindow_DpiChanged;
         }
@@ -38,6 +44,18 @@ namespace UI
             {
                 var dpiRelativeToStandard = e.NewDpi.DpiScaleX;
                 Browser.Document.InvokeScript("updateScale", new object[] { dpiRelativeToStandard });
+            }
+        }
+
+        /// <summary>
+        /// Shows a network quality update: the round-trip time in milliseconds and the throughput
+        /// in bytes per second. Updates that come before the page has loaded are dropped.
+        /// </summary>
+        public void UpdateQuality(double rtt, double throughput)
+        {
+            if (Browser.Document != null)
+            {
+                Browser.Document.InvokeScript("updateQuality", new object[] { rtt, throughput });
             }
         }
 

@@ -34,16 +34,18 @@ namespace UI.Boarding
 
         /// <summary>
         /// Moves the window by half the change in size so its centre stays put, e.g. going from a
-        /// width of 920 to 600 adds 160 to Left.
+        /// width of 920 to 600 adds 160 to Left. The window is taller than the page by the title
+        /// bar above it.
         /// </summary>
         private void ResizeUI(object sender, BoardingPage.WantsResizeArgs e) {
+            double newHeight = e.NewHeight + TalvirioWindow.TitleBarHeight;
             if (UI.Width != e.NewWidth) {
                 UI.Left += (UI.Width - e.NewWidth) / 2;
                 UI.Width = e.NewWidth;
             }
-            if (UI.Height != e.NewHeight) {
-                UI.Top += (UI.Height - e.NewHeight) / 2;
-                UI.Height = e.NewHeight;
+            if (UI.Height != newHeight) {
+                UI.Top += (UI.Height - newHeight) / 2;
+                UI.Height = newHeight;
             }
         }
 

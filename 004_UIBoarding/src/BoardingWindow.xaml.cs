@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
@@ -16,6 +17,7 @@ namespace UI.Boarding
         #region Props
 
         private IBoardingTheme ThemeRef { get; }
+        private bool InAppCloseRequested { get; set; }
 
         #endregion
 
@@ -28,6 +30,7 @@ namespace UI.Boarding
             // The controller navigates to the first page before Show, and View only exists once
             // the template is applied.
             ApplyTemplate();
+            Closing += BoardingWindow_Closing;
         }
 
         #region Support
@@ -61,6 +64,26 @@ namespace UI.Boarding
             AskShutdownApp();
         }
 
+        /// <summary>
+        /// Marking the close as in-app, as BoardingController.Stop does, lets the Closing handler
+        /// allow it instead of asking the user.
+        /// </summary>
+        public new void Close() {
+            InAppCloseRequested = true;
+            base.Close();
+        }
+
+        /// <summary>
+        /// Any close not started by the app, as Alt+F4 or the taskbar, is cancelled and turned into
+        /// the exit confirmation, so the app never runs on with its boarding window closed.
+        /// </summary>
+        private void BoardingWindow_Closing(object sender, CancelEventArgs e) {
+            if (!InAppCloseRequested) {
+                e.Cancel = true;
+                AskShutdownApp();
+            }
+        }
+
         private void AskShutdownApp() {
             ExitDialog exitDialog = new ExitDialog(ThemeRef.ProjectName) {
                 Title = ThemeRef.ProjectName,
@@ -68,6 +91,8 @@ namespace UI.Boarding
             };
             // A null dialog result, as from closing the dialog, counts as No.
             if (exitDialog.ShowDialog().GetValueOrDefault()) {
+                // Set before Shutdown so the Closing handler does not cancel it and ask again.
+                InAppCloseRequested = true;
                 Application.Current.Shutdown();
             }
         }

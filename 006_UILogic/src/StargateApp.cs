@@ -246,6 +246,7 @@ namespace UI.Logic {
                     }
 
                     this.BoardingCtrl.Stop();
+                    this.SysTrayCtrl.ManualWiFiEnabled = false;
 
                     IsBoarding = false;
                     // Boarded is set only after a session has started, so an interrupted boarding
@@ -286,7 +287,7 @@ namespace UI.Logic {
 
         /// <summary>
         /// Reset target is the plug page's index: 0 when already boarded, 1 after the small setup
-        /// page on first run.
+        /// page on first run. A dependency page inserted there is passed over once it is done.
         /// </summary>
         private void GoBackToPlugPage() {
             Dispatcher.Invoke(() => {
@@ -318,7 +319,8 @@ namespace UI.Logic {
                     break;
                 }
                 case DesiredInteraction.ShowManualWiFiConnect: {
-                    // Valid only while boarding; BoardingCtrl is null once a session has started.
+                    // Valid only while boarding; InitStargate hides the tray item when it drops
+                    // BoardingCtrl.
                     BoardingCtrl.MoveToManualWiFi(this, EventArgs.Empty);
                     break;
                 }

@@ -108,6 +108,14 @@ namespace Liquid
                         InitBoarding();
                     }
                     break;
+                case liquid_server_manager_event_type_t.liquid_server_manager_event_type_t_QualityUpdate:
+                    Dispatcher.Invoke(() => {
+                        if (Server.CurrentQuality is NetworkQuality quality)
+                        {
+                            VitalsWindow?.UpdateQuality(quality.rtt, quality.throughput);
+                        }
+                    });
+                    break;
                 case liquid_server_manager_event_type_t.liquid_server_manager_event_type_t_IncompatibleNetProtocol:
                     if (!ShowingIncompatibleNetProtocol)
                     {

@@ -29,6 +29,13 @@ namespace UI.Boarding.DepsInstallation
         /// forward when it completes.
         /// </summary>
         private Storyboard SuccessAnimation { get; set; }
+        /// <summary>
+        /// Set once the installation has succeeded or the user has skipped or continued, so that a
+        /// later reset of boarding passes the page over.
+        /// </summary>
+        private bool Done { get; set; }
+
+        public override bool ShouldBeSkipped => Done;
 
         #endregion
 
@@ -68,6 +75,7 @@ namespace UI.Boarding.DepsInstallation
 
         public void OnInstallationSucceeded(bool needsReboot) {
             Dispatcher.Invoke(() => {
+                Done = true;
                 InstallingText.Visibility = Visibility.Collapsed;
                 ErrorsView.Visibility = Visibility.Collapsed;
 
@@ -119,6 +127,7 @@ namespace UI.Boarding.DepsInstallation
 
         public void OnInstallationSkipped() {
             Dispatcher.Invoke(() => {
+                Done = true;
                 OnWantsToGoForward();
             });
         }
@@ -137,10 +146,12 @@ namespace UI.Boarding.DepsInstallation
         }
 
         private void Skip_Click(object sender, RoutedEventArgs e) {
+            Done = true;
             OnWantsToGoForward();
         }
 
         private void Continue_Click(object sender, RoutedEventArgs e) {
+            Done = true;
             OnWantsToGoForward();
         }
         #endregion
