@@ -1124,7 +1124,7 @@ static void devices_forget(void)
     pthread_mutex_unlock(&g_known_mu);
 }
 
-/* The functions below up to device_loop are called with s->mu held. */
+/* The functions below up to device_accept are called with s->mu held. */
 
 /* Makes the device thread look at the state again. */
 static void device_wake(liquid_server_manager_t *s)
