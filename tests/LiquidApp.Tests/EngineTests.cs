@@ -41,6 +41,17 @@ namespace LiquidApp.Tests
         }
 
         [Fact]
+        public void ConnectivityChangesBeforeTheServerStarts()
+        {
+            using Server server = Engine.NewServer();
+
+            server.SetConnectivityEnabled(false);
+            Assert.False(server.ConnectivityEnabled);
+            server.SetConnectivityEnabled(true);
+            Assert.True(server.ConnectivityEnabled);
+        }
+
+        [Fact]
         public void RetinaPerformanceTestMeasuresFramesPerSecond()
         {
             int? fps = RetinaProfiler.FPSPerformance();

@@ -137,7 +137,7 @@ public class Server : IDisposable {
     public unsafe void SetConnectivityEnabled(bool enabled) {
         if (enabled == this.ConnectivityEnabled) { return; }
 
-        if (!enabled) { RecvTimer.Stop(); }
+        if (!enabled) { RecvTimer?.Stop(); }
         var res = new Result(LiquidFFI.Methods.liquid_server_manager_set_connectivity_enabled(_server, Convert.ToByte(enabled)));
         if (!res.IsOk) {
             Logger.ErrorMessage($"Failed to set connectivity_enabled as {enabled}: {res}");
@@ -163,7 +163,7 @@ public class Server : IDisposable {
 
         Logger.InfoMessage($"Server's ConnectivityEnabled = {enabled}");
         ConnectivityEnabled = enabled;
-        if (enabled) { RecvTimer.Start(); }
+        if (enabled) { RecvTimer?.Start(); }
     }
 
     // If there is another Liquid starting up, we want to wait until they're done to start Liquid
