@@ -23,7 +23,7 @@ namespace UI
             ShowingRevealLogs = revealLogsLink;
             // When an exception is passed, its full ToString text becomes the mail body. Otherwise
             // the link carries only a subject.
-            string body = e != null ? $"&body={e}" : "";
+            string body = e != null ? $"&body={Uri.EscapeDataString(e.ToString())}" : "";
 
             DataContext = new { theme, Link = $"mailto:{theme.SupportEmail}?subject={theme.ProjectName} [Windows] {topic} help{body}", ShowingRevealLogs };
 

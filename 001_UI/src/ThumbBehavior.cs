@@ -2,7 +2,7 @@
  * Turns any element into a drag handle that raises started, delta and completed events, much like
  * a Thumb. A left press records where the pointer is relative to the element's parent, captures
  * the mouse and adds move and release handlers. Each move reports the change since the previous
- * point, and the release removes capture and both handlers.
+ * point, and the release, or a capture lost before it, removes capture and those handlers.
  */
 using System;
 using System.Windows;
@@ -33,6 +33,8 @@ namespace UI
             AssociatedObject.CaptureMouse();
             AssociatedObject.MouseMove += OnMouseMove;
             AssociatedObject.MouseLeftButtonUp += OnMouseUp;
+            // Capture lost before the release, as to another window, ends the drag too.
+            AssociatedObject.LostMouseCapture += OnMouseUp;
 
             DragStarted?.Invoke(this, EventArgs.Empty);
         }
@@ -48,6 +50,7 @@ namespace UI
         }
         private void OnMouseUp(object sender, MouseEventArgs e)
         {
+            AssociatedObject.LostMouseCapture -= OnMouseUp;
             AssociatedObject.ReleaseMouseCapture();
             AssociatedObject.MouseMove -= OnMouseMove;
             AssociatedObject.MouseLeftButtonUp -= OnMouseUp;

@@ -55,9 +55,12 @@ namespace UI.Boarding
             // Back from the manual Wi-Fi page returns to the page it was opened from, because the
             // index was left unchanged when that page was entered.
             if (CurrentPage != ManualWiFiPage) {
-                CurrentPageIdx -= 1;
+                do {
+                    CurrentPageIdx -= 1;
+                } while (CurrentPageIdx > 0 && Pages[CurrentPageIdx].ShouldBeSkipped);
             }
-            // Skipped pages are not passed over going back, and an index below zero throws.
+            // Skipped pages are passed over going back as going forward, but the first page is
+            // kept; an index below zero throws.
             CurrentPage = Pages[CurrentPageIdx];
 
             HookNavEvents();

@@ -14,7 +14,7 @@ namespace UI.Interfaces
         // Required for XAML bindings
         public override string ToString() =>
             Description +
-            (UseCase != "" ? ": " + UseCase : "") +
+            (!string.IsNullOrEmpty(UseCase) ? ": " + UseCase : "") +
             (Operation == Operation.RebootNeeded ? " (pending reboot)" : "");
     }
 }

@@ -23,6 +23,7 @@ namespace UI.Logic
 		private ToolStripMenuItem ConnStateItem	  { get; set; }
 		private ToolStripMenuItem ShowStarGateItem  { get; set; }
 		private ToolStripMenuItem ShowPrefsItem  { get; set; }
+		private ToolStripSeparator StargateGroupSeparator { get; init; }
 		private ToolStripSeparator PrefsGroupSeparator { get; init; }
 		private ToolStripMenuItem ManualWiFiItem { get; init; }
 		private ToolStripMenuItem VitalsItem	   { get; set; }
@@ -70,6 +71,7 @@ namespace UI.Logic
 				// follows the flag alone.
 				ShowStarGateItem.Visible = (stargateEnabled && AppRef.AllowsStargateUI);
 				VitalsItem.Visible = stargateEnabled;
+				StargateGroupSeparator.Visible = stargateEnabled;
 				// Mirrors the rule in ManualWiFiEnabled; keep the two setters in step.
 				VitalsGroupSeparator.Visible = ManualWiFiEnabled || StargateEnabled;
 			}
@@ -153,11 +155,11 @@ namespace UI.Logic
 
 			contextMenu.Items.Add(ShowStarGateItem);
 			contextMenu.Items.Add(LunaTriggersItem);
-			// This separator is created from the flag at construction and kept in no field, so
-			// later StargateEnabled changes never show it.
-			contextMenu.Items.Add(new ToolStripSeparator {
+			// This separator follows StargateEnabled, as the Selection UI item does.
+			StargateGroupSeparator = new ToolStripSeparator {
 				Visible = StargateEnabled
-			});
+			};
+			contextMenu.Items.Add(StargateGroupSeparator);
 
 			contextMenu.Items.Add(HelpItem);
 			contextMenu.Items.Add(ConnStateItem);

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Liquid;
@@ -104,6 +105,36 @@ namespace LiquidApp.Tests
             helper.Stop();
 
             Assert.Null(await new DepInstallController().ConnectToHelper("localhost", port));
+        }
+
+        [Fact]
+        public async Task InstallerClientReadsAHelperMessageThatArrivesInPieces()
+        {
+            var helper = new TcpListener(IPAddress.Loopback, 0);
+            helper.Start();
+            byte[] json = System.Text.Encoding.UTF8.GetBytes("{\"kind\":\"InstallationStarted\",\"details\":\"High resolution input\"}");
+            Task send = Task.Run(async () => {
+                using TcpClient socket = await helper.AcceptTcpClientAsync();
+                NetworkStream stream = socket.GetStream();
+                await stream.WriteAsync(BitConverter.GetBytes((ushort)json.Length));
+                await stream.WriteAsync(json, 0, 10);
+                await Task.Delay(200);
+                await stream.WriteAsync(json, 10, json.Length - 10);
+                await Task.Delay(1000);
+            });
+
+            using (TcpClient client = await new DepInstallController().ConnectToHelper("localhost", ((IPEndPoint)helper.LocalEndpoint).Port))
+            {
+                // The frame reader that Start runs for each message.
+                var read = (Task)typeof(DepInstallController).GetMethod("ReadMessage", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(new DepInstallController(), new object[] { client.GetStream() });
+                await read;
+                object message = read.GetType().GetProperty("Result").GetValue(read);
+                Assert.Equal("InstallationStarted", message.GetType().GetProperty("kind").GetValue(message));
+                Assert.Equal("High resolution input", message.GetType().GetProperty("details").GetValue(message));
+            }
+            await send;
+            helper.Stop();
         }
 
         [Fact]

@@ -9,9 +9,9 @@ namespace UI.Converters
     {
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            // Any non-bool value throws on the cast, including UnsetValue before a binding
-            // resolves; an empty array gives false.
-            var match = Array.Exists(values, v => (bool)(v));
+            // Any non-bool value, such as UnsetValue before a binding resolves, counts as false;
+            // an empty array gives false.
+            var match = Array.Exists(values, v => v is bool b && b);
 
             // When bound to Visibility the result is Collapsed rather than Hidden, so the element
             // takes no space.

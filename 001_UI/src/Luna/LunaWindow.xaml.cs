@@ -164,6 +164,8 @@ namespace UI.Luna
             }
             else
             {
+                // As does reaching settings straight from the replug page.
+                this.Replugging = false;
                 this.View.Navigate(this.SettingsPage);
             }
         }

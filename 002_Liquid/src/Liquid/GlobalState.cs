@@ -154,12 +154,16 @@ namespace Liquid
         }
 
         /// <summary>
-        /// The flag is passed to the native side as a byte, 1 or 0.
+        /// The flag is passed to the native side as a byte, 1 or 0. A failed write throws, naming
+        /// the key.
         /// </summary>
         private unsafe void SetBoolProp(string key, bool value)
         {
             sbyte* keyCString = Utils.ToCString(key);
-            LiquidFFI.Methods.liquid_runtime_set_bool(_backend, keyCString, (byte) (value ? 1 : 0));
+            if (LiquidFFI.Methods.liquid_runtime_set_bool(_backend, keyCString, (byte) (value ? 1 : 0)) != 0)
+            {
+                throw new Exception("failed to set " + key + " value in global state");
+            }
         }
 
         /// <summary>
@@ -186,7 +190,7 @@ namespace Liquid
         }
 
         /// <summary>
-        /// Unlike the getters, this one throws on a failed write, naming the key.
+        /// Like the getters, this one throws on a failed write, naming the key.
         /// </summary>
         private unsafe void SetFloatInStateSync(string key, float value)
         {

@@ -5,7 +5,7 @@ public class RetinaProfiler {
     public static int? FPSPerformance() {
         unsafe {
             int perf;
-            Result res = new Result(LiquidFFI.Methods.liquid_server_test_retina_performances(&perf));
+            using Result res = new Result(LiquidFFI.Methods.liquid_server_test_retina_performances(&perf));
             if (!res.IsOk) {
                 Logger.ErrorMessage("Retina performance test failed");
                 return null;

@@ -27,6 +27,8 @@ public class Server : IDisposable {
     public bool ConnectivityEnabled { get; private set; } = true;
     /// Underlying recv interval timer
     private Timer RecvTimer { get; set; }
+    /// Held while the server's events are fetched, connectivity changes and the server is freed
+    private readonly object RecvLock = new object();
     /// Duration in ms to sleep between perioidic recv polling
     private double RecvIntervalMs = 500;
     /// Port that LIQUID's Mutex server uses
@@ -73,33 +75,39 @@ public class Server : IDisposable {
     public unsafe Server(BundleID bundleID, string version, string build) {
         var cBundleID = Utils.ToCString(bundleID.ToString());
         _logger = LiquidStartup(cBundleID);
-        Logger.InfoMessage($"{bundleID} {version}.{build} started");
-        KnockMutexServer();
+        try {
+            Logger.InfoMessage($"{bundleID} {version}.{build} started");
+            KnockMutexServer();
 
-        LiquidFFI.liquid_appinfo_t* appInfo;
-        var cVersion = Utils.ToCString(version);
-        var cBuild = Utils.ToCString(build);
-        var resAppInfo = new Result(LiquidFFI.Methods.liquid_appinfo_new(
-                &appInfo,
-                cBundleID, 
-                cVersion,
-                cBuild
-        ));
-        if (!resAppInfo.IsOk) {
-            throw new LiquidException("Failed to create appinfo", resAppInfo);
-        }
-
-        fixed (LiquidFFI.liquid_server_manager_t** serverPtr = &_server) {
-            var servRes = new Result(LiquidFFI.Methods.liquid_server_manager_new(
-                serverPtr,
-                appInfo
+            LiquidFFI.liquid_appinfo_t* appInfo;
+            var cVersion = Utils.ToCString(version);
+            var cBuild = Utils.ToCString(build);
+            var resAppInfo = new Result(LiquidFFI.Methods.liquid_appinfo_new(
+                    &appInfo,
+                    cBundleID, 
+                    cVersion,
+                    cBuild
             ));
-            if (!servRes.IsOk) {
-                throw new LiquidException("Failed to create server", servRes);
+            if (!resAppInfo.IsOk) {
+                throw new LiquidException("Failed to create appinfo", resAppInfo);
             }
-        }
 
-        BindWithMutexServer();
+            fixed (LiquidFFI.liquid_server_manager_t** serverPtr = &_server) {
+                var servRes = new Result(LiquidFFI.Methods.liquid_server_manager_new(
+                    serverPtr,
+                    appInfo
+                ));
+                if (!servRes.IsOk) {
+                    throw new LiquidException("Failed to create server", servRes);
+                }
+            }
+
+            BindWithMutexServer();
+        } catch {
+            // No Server is returned to dispose later, so what was started is released here
+            Dispose();
+            throw;
+        }
     }
 
     /// Kill any connections with LIQUID's Mutex server
@@ -111,7 +119,10 @@ public class Server : IDisposable {
 
         globalState?.Dispose();
         unsafe {
-            if (_server != null) { LiquidFFI.Methods.liquid_server_manager_free(_server); }
+            // A poll in progress ends before the server is freed, and none polls after
+            lock (RecvLock) {
+                if (_server != null) { LiquidFFI.Methods.liquid_server_manager_free(_server); _server = null; }
+            }
             if (_logger != null) { LiquidFFI.Methods.liquid_logger_free(_logger); }
         }
         LiquidFFI.Methods.liquid_shutdown();
@@ -135,35 +146,41 @@ public class Server : IDisposable {
 
     /// Change whether the Server's background services are running
     public unsafe void SetConnectivityEnabled(bool enabled) {
-        if (enabled == this.ConnectivityEnabled) { return; }
+        // The timer's poll waits, so that it neither fetches alongside the wait below nor restarts
+        // the timer stopped here
+        lock (RecvLock) {
+            if (enabled == this.ConnectivityEnabled) { return; }
 
-        if (!enabled) { RecvTimer?.Stop(); }
-        var res = new Result(LiquidFFI.Methods.liquid_server_manager_set_connectivity_enabled(_server, Convert.ToByte(enabled)));
-        if (!res.IsOk) {
-            Logger.ErrorMessage($"Failed to set connectivity_enabled as {enabled}: {res}");
-            return;
-        }
-
-        if (!enabled && IsConnected) {
-            // We disconnect the client lazily, so it's entirely possible that another client
-            // connected while the Server is disabled (e.g., remote access) that's still live.
-            // In that case, we need to disconnect them ourselves so it shuts down
-            Logger.InfoMessage("Waiting for the ServicesStopped signal...");
-            var maybeEvent = FetchEvent();
-            while (maybeEvent != LiquidFFI.liquid_server_manager_event_type_t.liquid_server_manager_event_type_t_ServicesStopped) {
-                if (maybeEvent != null) {
-                    Logger.InfoMessage($"Fetched Server event ({maybeEvent:G}) while waiting");
-                    LiquidEvent?.Invoke(this, (LiquidFFI.liquid_server_manager_event_type_t)maybeEvent);
-                }
-                maybeEvent = FetchEvent();
+            if (!enabled) { RecvTimer?.Stop(); }
+            var res = new Result(LiquidFFI.Methods.liquid_server_manager_set_connectivity_enabled(_server, Convert.ToByte(enabled)));
+            if (!res.IsOk) {
+                Logger.ErrorMessage($"Failed to set connectivity_enabled as {enabled}: {res}");
+                // Connectivity stays on, and so does the polling
+                if (!enabled) { RecvTimer?.Start(); }
+                return;
             }
-            // Fire liquid events and then let the client know
-            LiquidEvent?.Invoke(this, LiquidFFI.liquid_server_manager_event_type_t.liquid_server_manager_event_type_t_ServicesStopped);
-        }
 
-        Logger.InfoMessage($"Server's ConnectivityEnabled = {enabled}");
-        ConnectivityEnabled = enabled;
-        if (enabled) { RecvTimer?.Start(); }
+            if (!enabled && IsConnected) {
+                // We disconnect the client lazily, so it's entirely possible that another client
+                // connected while the Server is disabled (e.g., remote access) that's still live.
+                // In that case, we need to disconnect them ourselves so it shuts down
+                Logger.InfoMessage("Waiting for the ServicesStopped signal...");
+                var maybeEvent = FetchEvent();
+                while (maybeEvent != LiquidFFI.liquid_server_manager_event_type_t.liquid_server_manager_event_type_t_ServicesStopped) {
+                    if (maybeEvent != null) {
+                        Logger.InfoMessage($"Fetched Server event ({maybeEvent:G}) while waiting");
+                        LiquidEvent?.Invoke(this, (LiquidFFI.liquid_server_manager_event_type_t)maybeEvent);
+                    }
+                    maybeEvent = FetchEvent();
+                }
+                // Fire liquid events and then let the client know
+                LiquidEvent?.Invoke(this, LiquidFFI.liquid_server_manager_event_type_t.liquid_server_manager_event_type_t_ServicesStopped);
+            }
+
+            Logger.InfoMessage($"Server's ConnectivityEnabled = {enabled}");
+            ConnectivityEnabled = enabled;
+            if (enabled) { RecvTimer?.Start(); }
+        }
     }
 
     // If there is another Liquid starting up, we want to wait until they're done to start Liquid
@@ -227,13 +244,23 @@ public class Server : IDisposable {
     }
 
     /// Event handler to poll for events every X seconds and fire off any if needed
-    private void OnRecvTimer(object _sender, ElapsedEventArgs s) {
-        RecvTimer.Stop();
-        LiquidFFI.liquid_server_manager_event_type_t? maybeEvent = FetchEvent();
-        if (maybeEvent != null) {
-            LiquidEvent?.Invoke(this, (LiquidFFI.liquid_server_manager_event_type_t)maybeEvent);
+    /// No polling while connectivity is off or once the server is freed; a throwing subscriber does not stop it
+    private unsafe void OnRecvTimer(object _sender, ElapsedEventArgs s) {
+        LiquidFFI.liquid_server_manager_event_type_t? maybeEvent;
+        lock (RecvLock) {
+            if (!ConnectivityEnabled || _server == null) { return; }
+            RecvTimer.Stop();
+            maybeEvent = FetchEvent();
         }
-        RecvTimer.Start();
+        try {
+            if (maybeEvent != null) {
+                LiquidEvent?.Invoke(this, (LiquidFFI.liquid_server_manager_event_type_t)maybeEvent);
+            }
+        } finally {
+            lock (RecvLock) {
+                if (ConnectivityEnabled && _server != null) { RecvTimer.Start(); }
+            }
+        }
     }
 
     /// Poll for the next pending event and trigger any changes; event is nonblocking.

@@ -148,6 +148,9 @@ namespace Liquid
             sbyte* moduleNamePtr = (sbyte*)Marshal.StringToHGlobalAnsi(ModuleName).ToPointer();
             sbyte* messagePtr = (sbyte*)Marshal.StringToHGlobalAnsi(message).ToPointer();
             Methods.liquid_log(level, sourceFilePathPtr, sourceLineNumber, moduleNamePtr, messagePtr);
+            Marshal.FreeHGlobal((IntPtr)sourceFilePathPtr);
+            Marshal.FreeHGlobal((IntPtr)moduleNamePtr);
+            Marshal.FreeHGlobal((IntPtr)messagePtr);
         }
 
     }

@@ -108,7 +108,7 @@ namespace LiquidBridge
                 // starting an executable that requires elevation fails.
                 startInfo.UseShellExecute = true;
                 startInfo.FileName = helper_path;
-                startInfo.Arguments = log_dir;
+                startInfo.ArgumentList.Add(log_dir);
 
                 proc = new Process();
                 proc.StartInfo = startInfo;
@@ -154,7 +154,7 @@ namespace LiquidBridge
                         if (connectTask != await Task.WhenAny(connectTask, cancellationCompletionSource.Task))
                         {
                             // end connection
-                            client.EndConnect(connectTask);
+                            client.Dispose();
                             throw new OperationCanceledException(cts.Token);
                         }
 
@@ -163,6 +163,7 @@ namespace LiquidBridge
                         // raised here and handled by the catch blocks below.
                         if (connectTask.Exception?.InnerException != null)
                         {
+                            client.Dispose();
                             throw connectTask.Exception.InnerException;
                         }
                     }
@@ -274,7 +275,7 @@ namespace LiquidBridge
             }
 
             byte[] buffer = new byte[size];
-            await stream.ReadAsync(buffer, 0, size);
+            await stream.ReadExactlyAsync(buffer, 0, size);
 
             ServerMessage message = JsonSerializer.Deserialize<ServerMessage>(buffer);
             return message;
