@@ -116,10 +116,12 @@ namespace LiquidApp.Tests
             Task send = Task.Run(async () => {
                 using TcpClient socket = await helper.AcceptTcpClientAsync();
                 NetworkStream stream = socket.GetStream();
-                await stream.WriteAsync(BitConverter.GetBytes((ushort)json.Length));
-                await stream.WriteAsync(json, 0, 10);
+                byte[] frame = BitConverter.GetBytes((ushort)json.Length).Concat(json).ToArray();
+                await stream.WriteAsync(frame, 0, 1);
                 await Task.Delay(200);
-                await stream.WriteAsync(json, 10, json.Length - 10);
+                await stream.WriteAsync(frame, 1, 10);
+                await Task.Delay(200);
+                await stream.WriteAsync(frame, 11, frame.Length - 11);
                 await Task.Delay(1000);
             });
 

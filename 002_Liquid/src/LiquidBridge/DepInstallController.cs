@@ -264,7 +264,7 @@ namespace LiquidBridge
         private async Task<ServerMessage> ReadMessage(NetworkStream stream)
         {
             var lenBytes = new byte[2];
-            var read = await stream.ReadAsync(lenBytes, 0, 2);
+            var read = await stream.ReadAtLeastAsync(lenBytes, 2, throwOnEndOfStream: false);
             ushort size = BitConverter.ToUInt16(lenBytes);
 
             // Check no error occurred
