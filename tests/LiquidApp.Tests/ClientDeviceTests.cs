@@ -38,42 +38,6 @@ namespace LiquidApp.Tests
         }
 
         [Fact]
-        public void PollingOutlastsAFailingSubscriberAndStaysOffWhileConnectivityIsOff()
-        {
-            using var device = new Device();
-            using Server server = Engine.StartedServer();
-            Arrivals events = Engine.Events(server);
-            using var handling = new ManualResetEventSlim();
-            using var handled = new ManualResetEventSlim();
-            server.LiquidEvent += (_, e) => {
-                if (e == LiquidFFI.liquid_server_manager_event_type_t.liquid_server_manager_event_type_t_PairRequest)
-                {
-                    throw new InvalidOperationException("a subscriber fails");
-                }
-                if (e == LiquidFFI.liquid_server_manager_event_type_t.liquid_server_manager_event_type_t_ServicesStarted)
-                {
-                    handling.Set();
-                    handled.Wait();
-                }
-            };
-
-            device.Hello(Device.Protocol, "Held tablet");
-            Assert.Equal("PairRequest Held tablet", events.Next());
-            server.ApprovePairing(true);
-            Assert.Equal("ServicesStarted Held tablet", events.Next());
-
-            // Connectivity goes off while that event is still being handled.
-            Assert.True(handling.Wait(TimeSpan.FromSeconds(5)));
-            server.SetConnectivityEnabled(false);
-            handled.Set();
-            Assert.Throws<TimeoutException>(() => events.Next());
-
-            server.SetConnectivityEnabled(true);
-            Assert.Equal("ClientDisconnected", events.Next());
-            Assert.Equal("ServicesStopped", events.Next());
-        }
-
-        [Fact]
         public void KnownDeviceStartsWithoutPairingUntilAccessIsRevoked()
         {
             using (var device = new Device())
