@@ -122,14 +122,14 @@ namespace LiquidApp.Tests
                 await stream.WriteAsync(frame, 1, 10);
                 await Task.Delay(200);
                 await stream.WriteAsync(frame, 11, frame.Length - 11);
-                await Task.Delay(1000);
             });
 
-            using (TcpClient client = await new DepInstallController().ConnectToHelper("localhost", ((IPEndPoint)helper.LocalEndpoint).Port))
+            var installer = new DepInstallController();
+            using (TcpClient client = await installer.ConnectToHelper("localhost", ((IPEndPoint)helper.LocalEndpoint).Port))
             {
                 // The frame reader that Start runs for each message.
                 var read = (Task)typeof(DepInstallController).GetMethod("ReadMessage", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .Invoke(new DepInstallController(), new object[] { client.GetStream() });
+                    .Invoke(installer, new object[] { client.GetStream() });
                 await read;
                 object message = read.GetType().GetProperty("Result").GetValue(read);
                 Assert.Equal("InstallationStarted", message.GetType().GetProperty("kind").GetValue(message));
