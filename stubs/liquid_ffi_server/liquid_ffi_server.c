@@ -1,7 +1,7 @@
 /*
  * Stand-in for the native streaming engine, which cannot be had here: a plain C99 library that
  * exports the subset of the P/Invoke surface the C# client calls (see
- * 002_Liquid/src/LiquidFFI/Methods.cs) and does the plain local work each entry point implies.
+ * LiquidApp/src/LiquidFFI/Methods.cs) and does the plain local work each entry point implies.
  * It is not the real engine: nothing is captured or streamed.
  *
  * What it does:
