@@ -101,9 +101,9 @@ namespace UI.Logic
 				Visible = false
 			};
 
-			var HelpItem = new ToolStripMenuItem($"About {app.Theme.ProjectName}") {
+			var AboutItem = new ToolStripMenuItem($"About {app.Theme.ProjectName}") {
 			};
-			HelpItem.Click += (object _, EventArgs _) => {
+			AboutItem.Click += (object _, EventArgs _) => {
 				AppRef.User_WantsInteraction(this, AppMenu.DesiredInteraction.ShowAbout);
 			};
 
@@ -161,7 +161,7 @@ namespace UI.Logic
 			};
 			contextMenu.Items.Add(StargateGroupSeparator);
 
-			contextMenu.Items.Add(HelpItem);
+			contextMenu.Items.Add(AboutItem);
 			contextMenu.Items.Add(ConnStateItem);
 			contextMenu.Items.Add(new ToolStripSeparator {
 			});
@@ -287,9 +287,9 @@ namespace UI.Logic
 			LunaSimPlugInItem.Click += (object _, EventArgs _) => {
 				AppRef.Luna.MockPlugged(true);
 			};
-			var LunaSimPugOutItem  = new ToolStripMenuItem("Unplug Luna") {
+			var LunaSimUnplugItem  = new ToolStripMenuItem("Unplug Luna") {
 			};
-			LunaSimPugOutItem.Click += (object _, EventArgs _) => {
+			LunaSimUnplugItem.Click += (object _, EventArgs _) => {
 				AppRef.Luna.MockPlugged(false);
 			};
 			var LunaSimReplugItem  = new ToolStripMenuItem("Ask for re-plug") {
@@ -305,7 +305,7 @@ namespace UI.Logic
 
 			LunaSimItem.DropDownItems.AddRange(new ToolStripItem[] {
 				LunaSimPlugInItem,
-				LunaSimPugOutItem,
+				LunaSimUnplugItem,
 				LunaSimReplugItem,
 				LunaSimStreamItem,
 			});
