@@ -1,10 +1,10 @@
 /*
- * Shows a feedback window bound to the theme, which the alias above maps to ILogoTheme. Its
- * hyperlinks open by passing their absolute address to Explorer.
+ * Shows a feedback window bound to the theme, its logo and support address. Its hyperlinks open
+ * by passing their absolute address to Explorer.
  */
 using System.Diagnostics;
 using System.Windows;
-using IProjectTheme=UI.Interfaces.ILogoTheme;
+using UI.Interfaces;
 
 namespace UI
 {
@@ -25,7 +25,7 @@ namespace UI
             // Links without a target are ignored.
             if (uri != null)
             {
-                Process.Start("explorer.exe", $"{uri.AbsoluteUri}");
+                Process.Start("explorer.exe", uri.AbsoluteUri);
             }
         }
     }
