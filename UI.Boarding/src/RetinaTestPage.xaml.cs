@@ -35,7 +35,7 @@ namespace UI.Boarding
 
         public void ShowFailure()
         {
-            InnerView.Navigate(new FailurePage((IProjectTheme)ThemeRef, BundleID, "retina boarding test", false));
+            InnerView.Navigate(new FailurePage(ThemeRef, BundleID, "retina boarding test", false));
             MainBtn.Visibility = Visibility.Visible;
         }
 

@@ -453,7 +453,7 @@ namespace UI.Logic {
         /// Fixed-size, always-on-top, centred window for a long-running task shown through a page.
         /// </summary>
         private static Window BuildProgressWindow(string title, Page content, double width = 400.0, double height = 300.0) {
-            Window window = new Window {
+            return new Window {
                 Title = title,
                 WindowStartupLocation = WindowStartupLocation.CenterScreen,
                 Topmost = true,
@@ -462,8 +462,6 @@ namespace UI.Logic {
                 Height = height,
                 Content = content
             };
-
-            return window;
         }
 
         public void ShowRetinaTestWindow() {

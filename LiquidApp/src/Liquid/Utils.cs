@@ -8,8 +8,7 @@ namespace Liquid
         {
             // The string is copied to unmanaged ANSI memory that the caller owns and must free
             // with Marshal.FreeHGlobal.
-            var res = (sbyte*)(Marshal.StringToHGlobalAnsi(str)).ToPointer();
-            return res;
+            return (sbyte*)(Marshal.StringToHGlobalAnsi(str)).ToPointer();
         }
     }
 }

@@ -277,8 +277,7 @@ namespace LiquidBridge
             byte[] buffer = new byte[size];
             await stream.ReadExactlyAsync(buffer, 0, size);
 
-            ServerMessage message = JsonSerializer.Deserialize<ServerMessage>(buffer);
-            return message;
+            return JsonSerializer.Deserialize<ServerMessage>(buffer);
         }
 
         private async Task SendMessage(NetworkStream stream, ServerMessage message)

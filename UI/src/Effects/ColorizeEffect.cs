@@ -32,9 +32,8 @@ namespace UI.Effects
         {
             // The assembly display name is "Name, Version=..., ..."; only the part before the
             // first comma goes into the pack URI.
-            string uriString = typeof(ColorizeEffect).Assembly.ToString().Split(new char[] { ',' })[0];
-            Uri uri = new Uri("pack://application:,,,/" + uriString + ";component/" + relativeFile);
-            return uri;
+            string assemblyShortName = typeof(ColorizeEffect).Assembly.ToString().Split(new char[] { ',' })[0];
+            return new Uri("pack://application:,,,/" + assemblyShortName + ";component/" + relativeFile);
         }
         #endregion
 
