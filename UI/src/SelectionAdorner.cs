@@ -65,9 +65,9 @@ namespace UI
 
         protected override Size ArrangeOverride(Size finalSize)
         {
-            void ArrangeHandle(Thumb thumb, double au, double av)
+            void ArrangeHandle(Thumb thumb, double x, double y)
             {
-                thumb.Arrange(new Rect(au, av, ThumbWidth, ThumbHeight));
+                thumb.Arrange(new Rect(x, y, ThumbWidth, ThumbHeight));
             }
 
             double desiredWidth = AdornedElement.DesiredSize.Width;

@@ -24,12 +24,11 @@ namespace UI.ReportGenerator
         {
             this.ReportPath = reportPath;
             this.BundleID = bundleID;
-            // The anonymous object is the binding source; the cast requires the theme to also
-            // implement ISupportTheme or construction throws.
+            // The anonymous object is the binding source.
             this.DataContext = new
             {
                 Theme = theme,
-                MailToUri = "mailto:" + ((ISupportTheme)theme).SupportEmail + "?subject=" + theme.ProjectName + " [Windows] Performance Report"
+                MailToUri = "mailto:" + theme.SupportEmail + "?subject=" + theme.ProjectName + " [Windows] Performance Report"
             };
             this.InitializeComponent();
         }
